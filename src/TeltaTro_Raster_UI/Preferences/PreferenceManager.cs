@@ -65,7 +65,7 @@ namespace TeltaTro.RasterEngine.UI.Preferences
         /// <returns>User Setting Folder Path</returns>
         private static string GetUserSpecificDirectory()
         {
-            string retVal = GetUserSettingFolderPath() + "\\";
+            string retVal = GetUserSettingFolderPath() + Path.DirectorySeparatorChar;
             return retVal;
         }
 
@@ -95,7 +95,7 @@ namespace TeltaTro.RasterEngine.UI.Preferences
                 fileLocation = Path.GetFullPath(FileName);
             else
             {
-                fileLocation = AppDomain.CurrentDomain.BaseDirectory + "\\" + FileName;
+                fileLocation = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, FileName);
                 if (!File.Exists(fileLocation))
                     fileLocation = null;
             }
@@ -117,6 +117,7 @@ namespace TeltaTro.RasterEngine.UI.Preferences
 
             if (copyFile)
             {
+                Directory.CreateDirectory(GetUserSpecificDirectory());
                 File.Copy(fileLocation, userPreferencesFile, true);
             }
 
@@ -167,7 +168,7 @@ namespace TeltaTro.RasterEngine.UI.Preferences
 
         public static String GetUserSettingFolderPath()
         {
-            string subDirectories = @"TeltaTro\Raster\" + GetCurrentRasterVersion();
+            string subDirectories = Path.Combine("TeltaTro", "Raster", GetCurrentRasterVersion());
 
             return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), subDirectories);
         }
