@@ -9,8 +9,8 @@ using Xunit;
 namespace TeltaTro_Raster_UI.Tests
 {
     /// <summary>
-    /// The manager finds its file once per process: every test here shares one user settings folder
-    /// in a temporary XDG_CONFIG_HOME, and those that change the file put the defaults back.
+    /// The manager finds its file once per process: the tests of the public calls share one user settings
+    /// folder in a temporary XDG_CONFIG_HOME, and those that change the file put the defaults back.
     /// </summary>
     public class PreferenceManagerTests
     {
