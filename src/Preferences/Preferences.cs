@@ -348,12 +348,11 @@ namespace TeltaTro.RasterEngine.UI.Preferences
         #region ICloneable Members
         public object Clone()
         {
-            var instance = new ProcessingAndAnalysisPreferences
+            return new ProcessingAndAnalysisPreferences
             {
                 SampleFrequency = SampleFrequency,
                 UseParallelismInBatchMode = UseParallelismInBatchMode
             };
-            return instance;
         }
 
         #endregion

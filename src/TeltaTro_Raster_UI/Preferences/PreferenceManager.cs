@@ -65,8 +65,7 @@ namespace TeltaTro.RasterEngine.UI.Preferences
         /// <returns>User Setting Folder Path</returns>
         private static string GetUserSpecificDirectory()
         {
-            string retVal = GetUserSettingFolderPath() + Path.DirectorySeparatorChar;
-            return retVal;
+            return GetUserSettingFolderPath() + Path.DirectorySeparatorChar;
         }
 
         private static bool IsSystemFileNewer(string userFile, string systemFile)
